@@ -1,0 +1,13 @@
+using GalvoZa.PccPlus.Core;
+
+namespace GalvoZa.PccPlus.Service
+{
+    public class NoOpServiceRequest : ServiceRequest
+    {
+        public NoOpServiceRequest(PccPlusInstallation anInstallation):base(anInstallation)
+        {}
+
+		public override int Process(PccPlusConnection aConnection)
+		{ return 0; }
+	}
+}
