@@ -128,6 +128,7 @@ namespace GalvoZa.WellChildModule.KbEditor
             // 
             this.menuItem7.Index = 1;
             this.menuItem7.Text = "Refresh";
+            this.menuItem7.Click += new System.EventHandler(this.menuItem7_Click);
             // 
             // menuItem4
             // 
@@ -426,6 +427,10 @@ namespace GalvoZa.WellChildModule.KbEditor
         private void menuItem5_Click(object sender, System.EventArgs e)
         {
             SaveChanges();
+        }
+        private void menuItem7_Click(object sender, System.EventArgs e)
+        {
+            CancelChanges();
         }
         public void CancelChanges()
         {

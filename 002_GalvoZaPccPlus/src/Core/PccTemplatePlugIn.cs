@@ -1,0 +1,8 @@
+using System;
+
+namespace GalvoZa.PccPlus.Core
+{
+	public class PccTemplatePlugIn
+	{
+	}
+}

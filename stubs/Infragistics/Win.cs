@@ -1,0 +1,72 @@
+// Stand-in for the Infragistics WinForms controls, built on Windows Forms.
+// Shared appearance types, the label and the tabbed MDI manager.
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace Infragistics.Win
+{
+    public enum DefaultableBoolean { Default, True, False }
+    public enum UIElementBorderStyle { Solid, Dotted }
+    public enum GradientStyle { None, Vertical, BackwardDiagonal }
+    public enum GradientAlignment { Element }
+    public enum TextTrimming { EllipsisCharacter }
+    public enum HAlign { Default, Left, Center }
+    public enum HeaderStyle { Default, XPThemed }
+    public enum TextPlacement { AfterImage, BelowImage }
+
+    /// <summary>Colours, alignment and image of an element. The grid and toolbars read it when they draw.</summary>
+    public class Appearance
+    {
+        public Color BackColor { get; set; }
+        public Color BackColor2 { get; set; }
+        public Color ForeColor { get; set; }
+        public Color ForeColorDisabled { get; set; }
+        public Color BorderColor { get; set; }
+        public GradientStyle BackGradientStyle { get; set; }
+        public GradientAlignment BackGradientAlignment { get; set; }
+        public HAlign TextHAlign { get; set; }
+        public TextTrimming TextTrimming { get; set; }
+        public Image Image { get; set; }
+        public FontData FontData { get; } = new FontData();
+    }
+
+    public class FontData
+    {
+        public DefaultableBoolean Bold { get; set; }
+    }
+
+    /// <summary>The drawn part of a toolbar tool.</summary>
+    public class UIElement
+    {
+        private readonly ToolStripItem _item;
+
+        internal UIElement(ToolStripItem item) { _item = item; }
+
+        public void Invalidate(bool recursive) => _item.Invalidate();
+    }
+}
+
+namespace Infragistics.Win.Misc
+{
+    public class UltraLabel : Label
+    {
+    }
+}
+
+namespace Infragistics.Win.UltraWinTabbedMdi
+{
+    /// <summary>Holds the tab settings; the MDI children show as ordinary MDI windows of MdiParent.</summary>
+    public class UltraTabbedMdiManager : Component, ISupportInitialize
+    {
+        public UltraTabbedMdiManager(IContainer container) { container?.Add(this); }
+
+        public Form MdiParent { get; set; }
+        public bool AllowHorizontalTabGroups { get; set; }
+        public bool AllowVerticalTabGroups { get; set; }
+        public DefaultableBoolean AllowNestedTabGroups { get; set; }
+
+        public void BeginInit() { }
+        public void EndInit() { }
+    }
+}
