@@ -333,10 +333,12 @@ namespace Infragistics.Win.UltraWinToolbars
 
             public override Size GetPreferredSize(Size constrainingSize) => _size;
 
+            // Mono's layout may give the host a shorter row; the control keeps its own size at
+            // the top of the toolbar, which is made tall enough for it.
             protected override void OnBoundsChanged()
             {
-                Control.Size = _size;
                 base.OnBoundsChanged();
+                Control.Bounds = new Rectangle(Bounds.X, 1, _size.Width, _size.Height);
             }
         }
     }

@@ -56,12 +56,32 @@ namespace Infragistics.Win.Misc
 
 namespace Infragistics.Win.UltraWinTabbedMdi
 {
-    /// <summary>Holds the tab settings; the MDI children show as ordinary MDI windows of MdiParent.</summary>
+    /// <summary>
+    /// Holds the tab settings; the MDI children of MdiParent show as ordinary MDI windows that fill
+    /// its client area, as a tabbed document does.
+    /// </summary>
     public class UltraTabbedMdiManager : Component, ISupportInitialize
     {
+        private Form _mdiParent;
+
         public UltraTabbedMdiManager(IContainer container) { container?.Add(this); }
 
-        public Form MdiParent { get; set; }
+        public Form MdiParent
+        {
+            get => _mdiParent;
+            set
+            {
+                _mdiParent = value;
+                // Mono draws a child maximized while it is being shown at its old size, so this waits
+                // until the showing is done.
+                value.MdiChildActivate += (sender, e) =>
+                {
+                    Form child = value.ActiveMdiChild;
+                    if (child != null)
+                        value.BeginInvoke((MethodInvoker)(() => child.WindowState = FormWindowState.Maximized));
+                };
+            }
+        }
         public bool AllowHorizontalTabGroups { get; set; }
         public bool AllowVerticalTabGroups { get; set; }
         public DefaultableBoolean AllowNestedTabGroups { get; set; }

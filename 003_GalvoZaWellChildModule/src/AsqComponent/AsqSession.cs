@@ -1,6 +1,6 @@
 using System;
 using System.Data;
-using GalvoZa.ClinicalInformationResourceSystem.ClinicalDataBroker;
+using GalvoZa.WellChildModule;
 
 namespace GalvoZa.WellChildModule.AsqComponent
 {
