@@ -44,7 +44,10 @@ namespace GalvoZa.Tests
         public void FindNeedsADigitAndUnderTwoCharactersDoesNothing()
         {
             PatientVisitContextTool tool = new PatientVisitContextTool();
+            tool.Context = Found(Rpms.NewSession(), "12345");
+            tool.UpdatePatientInfo();
             tool.Reset();
+            Assert.Equal("[ No patient selected ][ No visit selected ]", tool.Controls["infoText"].Text + tool.Controls["visitInfo"].Text);
             Control chart = tool.Controls["chartText"];
             Button find = (Button)tool.Controls["findPatientButton"];
             chart.Text = "AB";
@@ -86,9 +89,14 @@ namespace GalvoZa.Tests
                 desktop.Show();
                 AsqScoreControl scores = OpenAsq(rpc, desktop).Controls.OfType<AsqScoreControl>().Single();
                 Control submit = scores.Controls["submitScoresButton"];
+                Button enter = (Button)scores.Controls["enterResultsButton"];
                 Assert.False(submit.Enabled);
-                ((Button)scores.Controls["enterResultsButton"]).PerformClick();
+                enter.PerformClick();
+                // A reload rebuilds the table, and Enter Scores then adds a new input row to it.
+                scores.OpenOn(scores.Asq, rpc);
+                enter.PerformClick();
                 DataRow input = scores.InputScoresRow;
+                Assert.Same(scores.GridTable, input.Table);
                 Assert.Equal("NEWSCORES", input["MODE"]);
                 Assert.Equal(scores.NewScores["SOCIAL CUTOFF"].ToString(), input["SOCIAL CUTOFF"]);
                 Assert.True(submit.Enabled);
@@ -99,8 +107,16 @@ namespace GalvoZa.Tests
                 view.EndEdit();
                 Assert.Equal("", input["COMMUNICATION"].ToString());
 
-                foreach (string area in new[] { "COMMUNICATION", "GROSS MOTOR", "PROBLEM SOLVING", "SOCIAL", "FINE MOTOR" })
-                    input[area] = "45";
+                // Two digits move on to the next area, in the order shown; after the last, to Submit.
+                UltraGrid grid = (UltraGrid)scores.Controls["grid"];
+                view.BeginEdit(true);
+                foreach (string area in new[] { "COMMUNICATION", "GROSS MOTOR", "FINE MOTOR", "PROBLEM SOLVING", "SOCIAL" })
+                {
+                    Assert.Equal(area, grid.ActiveCell.Column.Key);
+                    view.EditingControl.Text = "45";
+                }
+                Assert.Null(grid.ActiveRow);
+                Assert.Equal("45", input["SOCIAL"]);
                 Assert.True(scores.FlushData());
 
                 // Submit's reload after "Results successfully saved".

@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
+using GalvoZa.WellChildModule.KbEditor;
 using GalvoZa.WellChildModule.KbEditor.Editors;
 using GalvoZa.WellChildModule.Utilities;
 using Infragistics.Win.UltraWinGrid;
@@ -11,6 +15,84 @@ namespace GalvoZa.Tests
 {
     public class KbEditorTests
     {
+        /// <summary>
+        /// Runs a step of the window and answers the modal dialogs it opens, in order, as the user
+        /// would; one more dialog is cancelled and fails the test.
+        /// </summary>
+        private static void Answer(Action step, params Action<Form>[] answers)
+        {
+            Queue<Action<Form>> queue = new Queue<Action<Form>>(answers);
+            Form answered = null;
+            bool unexpected = false;
+            using (Timer timer = new Timer { Interval = 50 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    Form modal = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible && f != answered);
+                    if (modal == null)
+                        return;
+                    answered = modal;
+                    if (queue.Count == 0)
+                        unexpected = true;
+                    (queue.Count == 0 ? Press(DialogResult.Cancel) : queue.Dequeue())(modal);
+                };
+                timer.Start();
+                step();
+            }
+            Assert.Empty(queue);
+            Assert.False(unexpected);
+        }
+
+        private static Action<Form> Press(DialogResult aResult)
+        {
+            return form => form.DialogResult = aResult;
+        }
+
+        /// <summary>Types the texts into the dialog's boxes in tab order and clicks its OK button.</summary>
+        private static Action<Form> Ok(params string[] texts)
+        {
+            return form =>
+            {
+                TextBox[] boxes = form.Controls.OfType<TextBox>().OrderBy(box => box.TabIndex).ToArray();
+                for (int i = 0; i < texts.Length; i++)
+                    boxes[i].Text = texts[i];
+                form.Controls.OfType<Button>().Single(button => button.DialogResult == DialogResult.OK).PerformClick();
+            };
+        }
+
+        [Fact]
+        public void ExitWhoseSaveFailsKeepsTheWindowAndTheEdit()
+        {
+            // The server runs as a process of its own here, so that it can go away as a real one does.
+            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RpmsServer.exe") + "\" 0");
+            start.UseShellExecute = false;
+            start.RedirectStandardOutput = start.RedirectStandardError = true;
+            Process server = Process.Start(start);
+            try
+            {
+                string port = server.StandardOutput.ReadLine().Split(':').Last();
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()));
+                using (DesktopWindow window = new DesktopWindow())
+                {
+                    Answer(window.Show, Ok("127.0.0.1", port, Rpms.Access, Rpms.Verify), Ok());
+                    Assert.Equal("PCC+KB  Patient Education Topics", window.Text);
+                    DataTable table = (DataTable)window.Controls.OfType<UltraGrid>().Single().DataSource;
+                    table.Rows[0]["TOPIC"] = "Healthy eating";
+                    server.Kill();
+                    server.WaitForExit();
+                    // Yes to saving, then OK to "Unable to save changes."
+                    Answer(window.CloseApplication, Press(DialogResult.Yes), Press(DialogResult.OK));
+                    Assert.False(window.IsDisposed);
+                    Assert.NotNull(table.GetChanges());
+                }
+            }
+            finally
+            {
+                if (!server.HasExited)
+                    server.Kill();
+            }
+        }
+
         [Fact]
         public void EachEditorLoadsItsTableIntoTheGrid()
         {

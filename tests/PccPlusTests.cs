@@ -89,6 +89,10 @@ namespace GalvoZa.Tests
 			Assert.Equal("a,c,b", Names(group));
 			group.DecreasePriority((Printer)group.Printers()[0]);
 			Assert.Equal("c,a,b", Names(group));
+			// At the ends of the list a printer keeps its place.
+			group.IncreasePriority((Printer)group.Printers()[0]);
+			group.DecreasePriority((Printer)group.Printers()[2]);
+			Assert.Equal("c,a,b", Names(group));
 		}
 
 		[Fact]

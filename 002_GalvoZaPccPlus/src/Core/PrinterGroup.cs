@@ -35,14 +35,14 @@ namespace GalvoZa.PccPlus.Core
 		{
 			int location = m_printers.IndexOf(aPrinter);
 			m_printers.Remove(aPrinter);
-			m_printers.Insert(location+1, aPrinter);
+			m_printers.Insert(Math.Min(location+1, m_printers.Count), aPrinter);
 		}
 
 		public void IncreasePriority(Printer aPrinter)
 		{
 			int location = m_printers.IndexOf(aPrinter);
 			m_printers.Remove(aPrinter);
-			m_printers.Insert(location-1, aPrinter);
+			m_printers.Insert(Math.Max(location-1, 0), aPrinter);
 		}
 		public void AddPrinter(Printer aPrinter)
 		{

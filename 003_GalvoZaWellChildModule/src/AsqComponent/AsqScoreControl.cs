@@ -286,6 +286,7 @@ namespace GalvoZa.WellChildModule.AsqComponent
             Rpc = aSession;
 
             GridTable = new DataTable();
+            InputScoresRow = null;
             // The first column is named after today's date and kept read-only. It is not placed in
             // any group.
             GridTable.Columns.Add(DateTime.Now.ToShortDateString());
@@ -623,8 +624,8 @@ namespace GalvoZa.WellChildModule.AsqComponent
         /// </summary>
         private void AddResultsRow()
         {
-            // Only one input row is ever added. Pressing Enter Scores again reuses it and keeps
-            // whatever was typed.
+            // Only one input row is added to each table OpenOn builds. Pressing Enter Scores again
+            // reuses it and keeps whatever was typed.
             if (InputScoresRow == null)
             {
                 InputScoresRow = GridTable.NewRow();
@@ -717,11 +718,11 @@ namespace GalvoZa.WellChildModule.AsqComponent
             int valueEntered = ParseValidValue(input);
 
             // Once a two-character score that is not -2 has been typed, focus moves on by itself.
-            // After FINE MOTOR, the last group, focus goes to the Submit button, and the row is
+            // After SOCIAL, the last group, focus goes to the Submit button, and the row is
             // deactivated so no edit stays open.
             if ((input.Length == 2) & (valueEntered >= -1))
             {
-                if (e.Cell.Column.Key.Equals("FINE MOTOR"))
+                if (e.Cell.Column.Key.Equals("SOCIAL"))
                 {
                     grid.ActiveRow = null;
                     submitScoresButton.Select();

@@ -399,8 +399,8 @@ namespace GalvoZa.WellChildModule.AsqComponent
     }
     private void OpenAboutDialog()
     {
-      AboutDialog a = new AboutDialog();
-      a.ShowDialog();
+      using (AboutDialog a = new AboutDialog())
+        a.ShowDialog();
     }
     private void menuItem3_Click(object sender, System.EventArgs e)
     {

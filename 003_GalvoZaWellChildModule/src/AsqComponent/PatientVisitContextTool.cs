@@ -128,8 +128,8 @@ namespace GalvoZa.WellChildModule.AsqComponent
         public void Reset()
         {
             UpdateCues();
-            UpdatePatientInfo();
             Context = new PatientContext();
+            UpdatePatientInfo();
             this.chartText.Text = "";
             this.chartText.SelectAll();
             this.chartText.Focus();
@@ -229,7 +229,7 @@ namespace GalvoZa.WellChildModule.AsqComponent
                             _c.Context = Context;
                             // Each OpenOn failure is caught per component, so the rest still open.
                             // Only an exact, case-sensitive "Request Canceled" message resets the
-                            // panel; other exceptions are swallowed.
+                            // panel; other exceptions are shown.
                             try
                             {
                                 _c.OpenOn(Rpc, Mdi);
@@ -246,6 +246,10 @@ namespace GalvoZa.WellChildModule.AsqComponent
                                     UpdatePatientInfo();
                                     UpdateCues();
                                     this.chartText.Focus();
+                                }
+                                else
+                                {
+                                    MessageBox.Show(exceptionMessage, "Unable to open " + _c.Label);
                                 }
                             }
                         }

@@ -116,12 +116,12 @@ namespace GalvoZa.WellChildModule.KbEditor
             this.menuItem10,
             this.menuItem3});
             this.menuItem1.Text = "RPMS";
+            this.menuItem1.Popup += new System.EventHandler(this.menuItem5_Popup);
             // 
             // menuItem5
             // 
             this.menuItem5.Index = 0;
             this.menuItem5.Text = "Save";
-            this.menuItem5.Popup += new System.EventHandler(this.menuItem5_Popup);
             this.menuItem5.Click += new System.EventHandler(this.menuItem5_Click);
             // 
             // menuItem7
@@ -498,8 +498,8 @@ namespace GalvoZa.WellChildModule.KbEditor
         #endregion
         #region Shutdown
         /// <summary>
-        /// Returns false only when the user picks Cancel. Yes (save) and No (discard) both replace
-        /// the active editor with NoEditor.
+        /// Returns false when the user picks Cancel or the save fails. Yes (save) and No (discard)
+        /// both replace the active editor with NoEditor.
         /// </summary>
         public bool CloseEditor(){
             if (activeEditor.HasChanges())
@@ -517,6 +517,10 @@ namespace GalvoZa.WellChildModule.KbEditor
                         UpdateCues();
                         this.Cursor = Cursors.Default;
                     }
+                    if (activeEditor.HasChanges())
+                    {
+                        return false;
+                    }
                     activeEditor = new NoEditor();
                     return true;
                 }
@@ -531,7 +535,7 @@ namespace GalvoZa.WellChildModule.KbEditor
             return true;
         }
         /// <summary>
-        /// If closing the editor throws, the form is closed anyway.
+        /// If closing the editor throws, the error is shown and the form stays open.
         /// </summary>
         public void CloseApplication()
         {
@@ -543,7 +547,7 @@ namespace GalvoZa.WellChildModule.KbEditor
             }
             catch(Exception ex){
                 Console.WriteLine(ex.StackTrace);
-                Close();
+                MessageBox.Show(ex.Message);
             }
         }
         private void menuItem3_Click(object sender, System.EventArgs e)
@@ -767,8 +771,8 @@ namespace GalvoZa.WellChildModule.KbEditor
 
         public void About()
         {
-            AboutDialog aDialog = new AboutDialog();
-            aDialog.ShowDialog();
+            using (AboutDialog aDialog = new AboutDialog())
+                aDialog.ShowDialog();
         }
 
         /// <summary>
