@@ -32,9 +32,13 @@ namespace GalvoZa.Tests
                     if (modal == null)
                         return;
                     answered = modal;
-                    if (queue.Count == 0)
+                    if (queue.Count > 0)
+                        queue.Dequeue()(modal);
+                    else
+                    {
                         unexpected = true;
-                    (queue.Count == 0 ? Press(DialogResult.Cancel) : queue.Dequeue())(modal);
+                        modal.DialogResult = DialogResult.Cancel;
+                    }
                 };
                 timer.Start();
                 step();
