@@ -13,9 +13,8 @@ namespace GalvoZa.PccPlus.WinApplication
         [STAThread]
         static void Main()
         {
-            GalvoZa.PccPlus.UI.MainWindow mw = new GalvoZa.PccPlus.UI.MainWindow();
             // Blocks until the main window closes, then the process exits.
-            System.Windows.Forms.Application.Run(mw);
+            Application.Run(new MainWindow());
 
         }
     }

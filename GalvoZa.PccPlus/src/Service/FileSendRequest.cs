@@ -21,8 +21,7 @@ namespace GalvoZa.PccPlus.Service
 		{
             try
             {
-                string sendString = GenerateResponseString(m_fileName);
-                aConnection.SendResponse(sendString);
+                aConnection.SendResponse(GenerateResponseString(m_fileName));
                 return 0;
             }
             catch (Exception error)

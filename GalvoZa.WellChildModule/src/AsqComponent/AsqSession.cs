@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using GalvoZa.WellChildModule;
+using GalvoZa.WellChildModule.Utilities;
 
 namespace GalvoZa.WellChildModule.AsqComponent
 {
@@ -34,7 +35,7 @@ namespace GalvoZa.WellChildModule.AsqComponent
 
         private string _txString;
         private bool _isValid = false;
-        private System.Data.DataTable _scoreTable;
+        private DataTable _scoreTable;
 
         private string _scoreType = "";
         private string _interventionFormFileName;
@@ -199,7 +200,7 @@ namespace GalvoZa.WellChildModule.AsqComponent
             }
         }
 
-        public string LoadInterventionFormFileName(WellChildModule.Utilities.RpcSession aSession)
+        public string LoadInterventionFormFileName(RpcSession aSession)
         {
             // Stores the file name in the property as well as returning it.
             return InterventionFormFileName = aSession.TransmitRPC("VEN ASQ GET INTERVENTION FORM", Patient.PatientIen, "VEN RPC");
@@ -241,13 +242,13 @@ namespace GalvoZa.WellChildModule.AsqComponent
         /// Sets the patient's age and then reloads the data. If this session holds its own nonzero
         /// age, that value is still the one sent.
         /// </summary>
-        public bool UpdateGestationalWeeks(WellChildModule.Utilities.RpcSession aSession, int anInteger)
+        public bool UpdateGestationalWeeks(RpcSession aSession, int anInteger)
         {
             Patient.GestationalAge = anInteger;
             return LoadAsqData(aSession);
         }
 
-        public bool LoadAsqData(WellChildModule.Utilities.RpcSession aSession)
+        public bool LoadAsqData(RpcSession aSession)
         {
             try
             {
@@ -285,7 +286,7 @@ namespace GalvoZa.WellChildModule.AsqComponent
             return isValid();
         }
 
-        public void StartTx(WellChildModule.Utilities.RpcSession aSession)
+        public void StartTx(RpcSession aSession)
         {
             // With no visit, the visit part is sent empty and the parameter ends in a pipe.
             string param = Patient.PatientIen + "|" + (this.Visit == null ? "" : Visit.Ien);
@@ -305,7 +306,7 @@ namespace GalvoZa.WellChildModule.AsqComponent
         /// Saves the edited rows before asking the server to flush the transaction. Only the exact
         /// reply "OK" counts as success, and any exception gives false.
         /// </summary>
-        public bool CommitTx(GalvoZa.WellChildModule.Utilities.RpcSession aSession)
+        public bool CommitTx(RpcSession aSession)
         {
             try
             {

@@ -269,9 +269,7 @@ namespace GalvoZa.WellChildModule.AsqComponent
       // If no resource matches, this returns a null stream and Image.FromStream throws.
       System.IO.Stream aImageStream = System.Reflection.Assembly.GetCallingAssembly().GetManifestResourceStream(fullResourceName);
 
-      System.Drawing.Image aImage = System.Drawing.Image.FromStream(aImageStream);
-
-      return aImage;
+      return System.Drawing.Image.FromStream(aImageStream);
     }
 
     /// <summary>

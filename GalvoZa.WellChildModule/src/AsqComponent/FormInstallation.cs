@@ -21,9 +21,7 @@ namespace GalvoZa.WellChildModule.AsqComponent
 
         public bool AreFormsInstalled()
         {
-            string destPath = InstallDirectory();
-
-            return ScanPathForAsqFiles(destPath);
+            return ScanPathForAsqFiles(InstallDirectory());
         }
 
         /// <summary>
@@ -40,8 +38,7 @@ namespace GalvoZa.WellChildModule.AsqComponent
 
             try
             {
-                string [] files = Directory.GetFileSystemEntries(aPath);
-                foreach (string file in files)
+                foreach (string file in Directory.GetFileSystemEntries(aPath))
                 {
                     string name = Path.GetFileName(file);
                     if (targets.ContainsKey(name))

@@ -364,7 +364,6 @@ namespace GalvoZa.WellChildModule.KbEditor
             try
             {
                 BMXNetConnectInfo aConn = aLogin.BrokerInfo();
-                aConn = aLogin.BrokerInfo();
                 // When the connection was not made, the application closes without a message.
                 if (!aConn.Connected)
                 {
