@@ -258,7 +258,7 @@ namespace GalvoZa.WellChildModule.AsqComponent
         }
 
         /// <summary>
-        /// Modifi new test scores
+        /// Row that receives the new test scores
         /// </summary>
         public DataRow NewScores
         {
@@ -403,7 +403,7 @@ namespace GalvoZa.WellChildModule.AsqComponent
         }
 
         /// <summary>
-        /// Refreashes the message and mode booleans depending on the ASQ data
+        /// Refreshes the message and mode booleans depending on the ASQ data
         /// </summary>
         public void UpdateMessageAndMode()
         {
@@ -465,7 +465,7 @@ namespace GalvoZa.WellChildModule.AsqComponent
         }
 
         /// <summary>
-        /// Is the ASQ panel being veiwed or edited, when this is true we don't have to replace entire rows when an update is mad.e
+        /// Is the ASQ panel being viewed or edited, when this is true we don't have to replace entire rows when an update is made.
         /// </summary>
         public bool IsViewOrEditMode
         {
@@ -518,7 +518,7 @@ namespace GalvoZa.WellChildModule.AsqComponent
         /// <summary>
         /// Initializes the grid table to display the correct data for ASQ scores.
         /// 
-        /// There is a rickety heirarchy of usefullness for a ScoreType and a way to display
+        /// There is a rickety hierarchy of usefulness for a ScoreType and a way to display
         /// those scores in this control. 
         /// 
         ///     Associated Methods:
@@ -533,7 +533,7 @@ namespace GalvoZa.WellChildModule.AsqComponent
         ///                 
         ///         2. Results cannot be added
         ///             A past result cannot be added and they are not available, do not allow results to be added.
-        ///                 UpdateCues Only allows midifications when CanEnterNewData is true
+        ///                 UpdateCues Only allows modifications when CanEnterNewData is true
         ///                 
         ///         3. New results can be added
         ///             A new result can be added, no past results are available.
@@ -577,15 +577,15 @@ namespace GalvoZa.WellChildModule.AsqComponent
         /// <param name="e"></param>
         private void grid_BeforeCellUpdate(object sender, BeforeCellUpdateEventArgs e)
         {
-            bool inputIsNan = false;
+            bool inputIsValid = false;
 
             try
             {
-                inputIsNan = !(ParseValidValue(e.NewValue.ToString()) == -2);
+                inputIsValid = !(ParseValidValue(e.NewValue.ToString()) == -2);
             }
-            catch { inputIsNan = false; }
+            catch { inputIsValid = false; }
 
-            if (inputIsNan == false)
+            if (inputIsValid == false)
             {
                 e.Cancel = true;
                 MessageBox.Show("Score must be a multiple of 5");
@@ -678,7 +678,7 @@ namespace GalvoZa.WellChildModule.AsqComponent
                     MessageBox.Show("Results successfully saved");
 
                     // the object which contains the AsqSession needs to reload...this is the cleanest way for now.
-                    // parent AsqPanel contains an AsqSession...need to reload after commiting results to the db.
+                    // parent AsqPanel contains an AsqSession...need to reload after committing results to the db.
                     //
 
                     if (Asq.LoadAsqData(Rpc) == true)
@@ -704,15 +704,15 @@ namespace GalvoZa.WellChildModule.AsqComponent
 
         private void grid_BeforeCellUpdate_1(object sender, BeforeCellUpdateEventArgs e)
         {
-            int valueEnterd = ParseValidValue(e.Cell.Text);
+            int valueEntered = ParseValidValue(e.Cell.Text);
             // Rejects the edit when the cell text parses to -2, the invalid marker, or when the
             // row is the read-only prior RESULTS row.
-            e.Cancel = (valueEnterd == -2) | (e.Cell.Row.Cells["MODE"].Text.Equals("RESULTS"));
+            e.Cancel = (valueEntered == -2) | (e.Cell.Row.Cells["MODE"].Text.Equals("RESULTS"));
         }
 
         private void grid_CellChange_1(object sender, CellEventArgs e)
         {
-            if (e.Cell.Column.Key.Equals("ASQ FORM(MOS)")) return;
+            if (e.Cell.Column.Key.Equals("ASQ FORM (MOS)")) return;
 
             string input = e.Cell.Text;
             int valueEntered = ParseValidValue(input);

@@ -212,32 +212,31 @@ namespace GalvoZa.WellChildModule.AsqComponent
                     #region Patient found, go on to select a visit
 
                     // visit selection & creation
-                    List<Visit> _visits = Context.FetchVisits(Rpc);
+                    List<Visit> visits = Context.FetchVisits(Rpc);
 
-                    SelectVisitDialog _vs = new SelectVisitDialog();
-                    _vs.Components = WcmComponents;
-                    _vs.WcmContext = Context;
-                    _vs.Visits = _visits;
-                    _vs.infoText.Text = PatientInfoLines();
-                    if (_vs.ShowDialog() == DialogResult.OK)
+                    SelectVisitDialog visitDialog = new SelectVisitDialog();
+                    visitDialog.Components = WcmComponents;
+                    visitDialog.WcmContext = Context;
+                    visitDialog.Visits = visits;
+                    visitDialog.infoText.Text = PatientInfoLines();
+                    if (visitDialog.ShowDialog() == DialogResult.OK)
                     {
                         // visit selected, ready to go
                         UpdatePatientInfo();
                         UpdateCues();
-                        foreach (AsqComponent _c in WcmComponents)
+                        foreach (AsqComponent component in WcmComponents)
                         {
-                            _c.Context = Context;
+                            component.Context = Context;
                             // Each OpenOn failure is caught per component, so the rest still open.
                             // Only an exact, case-sensitive "Request Canceled" message resets the
                             // panel; other exceptions are shown.
                             try
                             {
-                                _c.OpenOn(Rpc, Mdi);
+                                component.OpenOn(Rpc, Mdi);
                             }
                             catch (Exception eR)
                             {
-                                string exceptionMessage;
-                                exceptionMessage = eR.Message;
+                                string exceptionMessage = eR.Message;
                                 if (exceptionMessage.Equals("Request Canceled"))
                                 {
                                     // Components later in the list are then given this empty
@@ -249,7 +248,7 @@ namespace GalvoZa.WellChildModule.AsqComponent
                                 }
                                 else
                                 {
-                                    MessageBox.Show(exceptionMessage, "Unable to open " + _c.Label);
+                                    MessageBox.Show(exceptionMessage, "Unable to open " + component.Label);
                                 }
                             }
                         }
